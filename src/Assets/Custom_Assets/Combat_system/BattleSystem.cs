@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.AI;
 
 public enum BattleState { START, PLAYERTURN, ENEMYTURN, WON, LOST, ITEMUSE, PLAYERGUARD, ITEMUSED, SKILLUSE, PLAYERATTACK, PLAYERATTACKCRIT, ENEMYFORGIVE, ENEMYSPEC, PLAYERPERFECTGUARD}
 
@@ -485,6 +484,12 @@ public class BattleSystem : MonoBehaviour
     {
         if (state == BattleState.PLAYERTURN)
             StartCoroutine(PerfectBlock());
+    }
+
+    public void OnPassButton()
+    {
+        if (state == BattleState.PLAYERTURN)
+            StartCoroutine(PlayerPass());
     }
 
     public void Skills()
