@@ -57,7 +57,6 @@ namespace UnityEngine
                 Engine.objects.Add(this);
         }
 
-        public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
         public void SetActive(bool value)
@@ -170,7 +169,7 @@ namespace UnityEngine
             frameCount++;
             StartNew();
             foreach (MonoBehaviour script in Live().SelectMany(o => o.components).OfType<MonoBehaviour>().ToList())
-                if (!script.gameObject.destroyed)
+                if (script.gameObject.activeInHierarchy)
                     Send(script, "Update");
             foreach (Routine due in routines.ToList())
             {
