@@ -62,7 +62,7 @@ namespace UnityEngine
         public static void Log(object message) { Engine.Print(message.ToString()); }
     }
 
-    public enum KeyCode { None, Backspace, Escape }
+    public enum KeyCode { Backspace, Escape }
 
     public static class Input
     {
