@@ -133,7 +133,6 @@ public static class Game
         unitObject.AddComponent<Animator>();
         Unit unit = unitObject.AddComponent<Unit>();
         unit.unitName = name;
-        unit.unitLevel = 1;
         unit.damage = damage;
         unit.specdamage = specdamage;
         unit.defence = defence;
