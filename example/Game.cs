@@ -85,11 +85,10 @@ public static class Game
 
         new GameObject("Door").AddComponent<SceneChanger>().sceneName = "menu";
 
-        GameObject monster = new GameObject("Monster") { tag = "SceneManager" };
-        SceneManagerScript encounter = monster.AddComponent<SceneManagerScript>();
+        SceneManagerScript encounter = new GameObject("Cave") { tag = "SceneManager" }.AddComponent<SceneManagerScript>();
         encounter.sceneToLoad = "battle";
         encounter.player = player;
-        encounter.monster = monster;
+        encounter.monster = new GameObject("Monster");
     }
 
     static void Battle()

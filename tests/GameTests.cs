@@ -97,6 +97,10 @@ public class GameTests
             "Player moved to (4.00, 0.00, 2.50)", "Player moved to (40.00, 0.00, 25.00)", "fog colour (0.40, 0.40, 0.50, 1.00)");
         Assert.Equal(0.08f, RenderSettings.fogDensity);
         Assert.Equal(new Vector3(40f, 0f, 25f), GameObject.FindWithTag("Player").transform.position);
+
+        // The fog moves on from its current colour each frame, not from the start colour
+        Play("overworld", "walk Teleporter", "wait 0.5");
+        Assert.True(RenderSettings.fogColor.r < 0.7f, "fog colour " + RenderSettings.fogColor.r);
     }
 
     [Fact]
@@ -108,7 +112,7 @@ public class GameTests
     [Fact]
     public void EncounterLoadsTheBattleBesideTheOverworld()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5");
+        string shown = Play("overworld", "walk Cave", "wait 0.5");
         AssertInOrder(shown, "scene battle loaded", "Player hidden");
         Assert.True(SceneManager.GetSceneByName("overworld").isLoaded);
         Assert.Null(GameObject.FindWithTag("Player"));
@@ -118,14 +122,14 @@ public class GameTests
     [Fact]
     public void BattleStartShowsBothUnitsAndASkillButtonForEachScroll()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5");
+        string shown = Play("overworld", "walk Cave", "wait 0.5");
         AssertInOrder(shown, "PlayerHUD shown", "PlayerName: Hero", "PlayerHP: HP: 100", "PlayerMP: MP: 100",
             "EnemyName: Goblin", "EnemyHP: HP: 480", "EnemyMP: MP: 0", "Battle Start", "Dialogue: Player's turn. Choose an action:");
         Assert.DoesNotMatch("(Diarama|MorningStar|PowerCharge|PerfectGuard) (hidden|not interactable)", shown);
         Assert.Equal("PlayerStation", Hero().transform.parent.gameObject.name);
         Assert.Equal("EnemyStation", Object.FindObjectOfType<MobAttackAnimation>().transform.parent.gameObject.name);
 
-        Play("overworld", "walk Monster");
+        Play("overworld", "walk Cave");
         Hero().RemoveItem("BOOK OF BLACK ARTS");
         shown = Then("wait 0.4");
         AssertInOrder(shown, "MorningStar not interactable", "MorningStar hidden", "Dialogue: Player's turn. Choose an action:");
@@ -135,7 +139,7 @@ public class GameTests
     [Fact]
     public void AttackHitsThenTheEnemyAttacksGetsReadyAndUsesItsSpecial()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Attack", "wait 4");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Attack", "wait 4");
         int damage = Number(shown, @"Damage: (\d+)");
         int hit = Number(shown, @"Player received (\d+) damage!");
         AssertInOrder(shown, "Dialogue: Player's attack is successful!", "EnemyHP: HP: " + (480 - damage), "Goblin(Clone) animator Attack on",
@@ -146,7 +150,7 @@ public class GameTests
             "Dialogue: Player's attack is successful!", "Dialogue: Goblin is attacking!", "Dialogue: Player received 45 damage!");
 
         seed = CritSeed;
-        shown = Play("overworld", "walk Monster", "wait 0.5", "click Attack", "wait 2.5", "click Attack", "wait 4");
+        shown = Play("overworld", "walk Cave", "wait 0.5", "click Attack", "wait 2.5", "click Attack", "wait 4");
         AssertInOrder(shown, "Dialogue: Player's critical attack!", "Hero(Clone) animator critattack on", "Dialogue: The monster is stunned! Go again!",
             "Dialogue: Player's turn. Choose an action:", "Dialogue: Player's attack is successful!", "Dialogue: The enemy missed its attack!");
     }
@@ -154,7 +158,7 @@ public class GameTests
     [Fact]
     public void GuardBlocksTheAttackButNotAllOfTheSpecialAndPerfectGuardTakesNothing()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5");
         Assert.Equal(3, Regex.Matches(shown, "Dialogue: Player guarded the attack!").Count);
         Assert.DoesNotContain("Player received", shown);
 
@@ -164,12 +168,16 @@ public class GameTests
         shown = Then("click Skills", "click PerfectGuard", "wait 5.5");
         AssertInOrder(shown, "PlayerHP: HP: 78", "PlayerMP: MP: 90", "Dialogue: You Guard Perfectly", "Dialogue: Player received 0 damage!");
         Assert.Equal(78, Hero().currentHP);
+
+        Play("overworld", "walk Cave", "wait 0.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5", "click Guard", "wait 3.5");
+        Hero().currentHP = 20;
+        AssertInOrder(Then("click Guard", "wait 7.5"), "Dialogue: But received 22 damage!", "Dialogue: You were defeated.");
     }
 
     [Fact]
     public void PassGivesTheEnemyItsTurnOrItsSpecialOnTheThirdRound()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Pass", "wait 3.5", "click Pass", "wait 7.5");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Pass", "wait 3.5", "click Pass", "wait 7.5");
         AssertInOrder(shown, "Dialogue: You pass the round.", "Goblin(Clone) animator Attack on", "Dialogue: Player received",
             "Dialogue: You pass the round.", "Dialogue: Goblin is attacking!", "Dialogue: Player received 45 damage!");
     }
@@ -177,7 +185,7 @@ public class GameTests
     [Fact]
     public void SkillsPanelAndSkills()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Skills");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Skills");
         AssertInOrder(shown, "Actions hidden", "SkillsPanel shown");
         AssertInOrder(Then("key Backspace"), "SkillsPanel shown", "Actions shown", "SkillsPanel hidden");
 
@@ -197,24 +205,36 @@ public class GameTests
     [Fact]
     public void ButtonOutOfThePlayersTurnDoesNothing()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Attack", "wait 1.5", "click Guard", "wait 1");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Attack", "wait 1.5", "click Guard", "wait 1");
         Assert.DoesNotContain("Player is guarding!", shown);
+
+        // A second click while the first action waits starts nothing
+        shown = Play("overworld", "walk Cave", "wait 0.5", "click Attack", "click Attack", "wait 4");
+        Assert.Equal(480 - Number(shown, @"Damage: (\d+)"), Object.FindObjectOfType<MobAttackAnimation>().GetComponent<Unit>().currentHP);
+        shown = Play("overworld", "walk Cave", "wait 0.5", "click Skills", "click Diarama", "click Diarama", "wait 3");
+        Assert.DoesNotContain("MP: 60", shown);
+        shown = Play("overworld", "walk Cave", "wait 0.5", "click Pass", "click Pass", "wait 8");
+        Assert.Single(Regex.Matches(shown, "player pass turn"));
     }
 
     [Fact]
     public void WinUnloadsTheBattleAndTheMonsterIsGone()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Skills", "click MorningStar", "wait 1.5",
-            "click Attack", "wait 7.5", "click Attack", "wait 7.5", "click Attack", "wait 7.5", "click Attack", "wait 7.5", "click Attack", "wait 7.5");
+        string[] win = { "walk Cave", "wait 0.5", "click Skills", "click MorningStar", "wait 1.5", "click MorningStar", "wait 2" };
+        string shown = Play("overworld", win);
         AssertInOrder(shown, "Dialogue: You won the battle!", "Player shown", "Monster hidden", "Goblin(Clone) animator Death on", "scene battle unloaded");
+        Assert.DoesNotContain("Monster shown", shown);
         Assert.NotNull(GameObject.FindWithTag("Player"));
-        Assert.Contains("the player can't walk into Monster", Then("walk Monster"));
+
+        // A second battle in the cave shows the monster and ends the same way
+        AssertInOrder(Then(win).Substring(shown.Length), "Player hidden", "Monster shown", "Dialogue: You won the battle!", "Player shown", "Monster hidden", "scene battle unloaded");
+        Assert.NotNull(GameObject.FindWithTag("Player"));
     }
 
     [Fact]
     public void DefeatLoadsTheDefeatSceneThenTheMenu()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Pass", "wait 7.5", "click Pass", "wait 7.5",
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Pass", "wait 7.5", "click Pass", "wait 7.5",
             "click Pass", "wait 7.5", "click Pass", "wait 7.5", "click Pass", "wait 7.5", "wait 4");
         AssertInOrder(shown, "Dialogue: You were defeated.", "Hero(Clone) animator death on", "scene defeat loaded",
             "DefeatText1: Your journey ends here.", "scene defeat unloaded", "scene menu loaded");
@@ -223,7 +243,7 @@ public class GameTests
     [Fact]
     public void AnimationsFollowTheBattleState()
     {
-        string shown = Play("overworld", "walk Monster", "wait 0.5", "click Attack", "wait 4", "click Guard", "wait 3.5", "click Guard", "wait 3.5", "click Guard", "wait 7.5");
+        string shown = Play("overworld", "walk Cave", "wait 0.5", "click Attack", "wait 4", "click Guard", "wait 3.5", "click Guard", "wait 3.5", "click Guard", "wait 7.5");
         AssertInOrder(shown, "Hero(Clone) animator attack on", "Hero(Clone) animator attack off", "Goblin(Clone) animator Attack on",
             "Goblin(Clone) animator Attack off", "Hero(Clone) animator guard on", "Hero(Clone) animator guard off",
             "Goblin(Clone) animator Attackspec on", "Goblin(Clone) animator Attackspec off");

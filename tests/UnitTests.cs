@@ -25,6 +25,7 @@ public class UnitTests
         unit.AddItem(potion);
         unit.AddItem(potion);
         unit.AddItem(torch);
+        unit.AddItem(torch);
         unit.AddItem("SCROLL OF HEALING");
         unit.AddItem("SCROLL OF HEALING");
         unit.AddItem("Torch");
@@ -32,7 +33,7 @@ public class UnitTests
         Assert.Equal(2, unit.inventory.Count);
         Assert.Equal(2, unit.inventory[0].quantity);
         Assert.Equal(new[] { "SCROLL OF HEALING", "Torch" }, unit.items);
-        Assert.Equal(2, unit.torchController.torchCount);
+        Assert.Equal(3, unit.torchController.torchCount);
         Assert.True(unit.HasItem("SCROLL OF HEALING"));
         unit.RemoveItem("SCROLL OF HEALING");
         Assert.False(unit.HasItem("SCROLL OF HEALING"));

@@ -62,8 +62,8 @@ public class TeleportScript : MonoBehaviour
         {
             float t = elapsedTime / teleportTime;
             player.position = Vector3.Lerp(startPosition, endPosition, t);
-            RenderSettings.fogDensity = Mathf.MoveTowards(startFogDensity, targetFogDensity, fogChangeSpeed * Time.deltaTime);
-            RenderSettings.fogColor = Color.Lerp(startFogColor, targetFogColor, colorChangeSpeed * Time.deltaTime);
+            RenderSettings.fogDensity = Mathf.MoveTowards(RenderSettings.fogDensity, targetFogDensity, fogChangeSpeed * Time.deltaTime);
+            RenderSettings.fogColor = Color.Lerp(RenderSettings.fogColor, targetFogColor, colorChangeSpeed * Time.deltaTime);
             elapsedTime += Time.deltaTime;
             yield return null;
         }

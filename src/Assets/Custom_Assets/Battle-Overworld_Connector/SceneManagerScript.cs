@@ -36,10 +36,11 @@ public class SceneManagerScript : MonoBehaviour
     {
         if (!SceneIsLoaded(sceneToLoad))
         {
+            sceneLoading = false;
             player.SetActive(true);
             return;
         } 
-        else
+        else if (!sceneLoading)
         {
             player.SetActive(false);
             monster.SetActive(true);

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-public enum BattleState { START, PLAYERTURN, ENEMYTURN, WON, LOST, ITEMUSE, PLAYERGUARD, ITEMUSED, SKILLUSE, PLAYERATTACK, PLAYERATTACKCRIT, ENEMYFORGIVE, ENEMYSPEC, PLAYERPERFECTGUARD}
+public enum BattleState { START, PLAYERTURN, ENEMYTURN, WON, LOST, ITEMUSE, PLAYERGUARD, ITEMUSED, SKILLUSE, PLAYERATTACK, PLAYERATTACKCRIT, ENEMYFORGIVE, ENEMYSPEC, PLAYERPERFECTGUARD, PLAYERACTION}
 
 public class BattleSystem : MonoBehaviour
 {
@@ -261,8 +261,14 @@ public class BattleSystem : MonoBehaviour
             dialogueText.text = "Player guarded the attack!";
             yield return new WaitForSeconds(2f);
             dialogueText.text = "But received " + enemyUnit.specdamage / playerUnit.defence + " damage!";
-            playerUnit.TakeSpecialDamage(enemyUnit.specdamage / playerUnit.defence);
+            bool isDead = playerUnit.TakeSpecialDamage(enemyUnit.specdamage / playerUnit.defence);
             playerHUD.SetHP(playerUnit.currentHP);
+            if (isDead == true)
+            {
+                state = BattleState.LOST;
+                EndBattle();
+                yield break;
+            }
         }
 
         yield return new WaitForSeconds(2f);
@@ -299,6 +305,7 @@ public class BattleSystem : MonoBehaviour
     IEnumerator Diarama()
     {
         Debug.Log("player diarama Turn");
+        state = BattleState.SKILLUSE;
 
 
         playerUnit.Heal(35);
@@ -316,6 +323,7 @@ public class BattleSystem : MonoBehaviour
     IEnumerator PlayerPass()
     {
         Debug.Log("player pass turn");
+        state = BattleState.PLAYERACTION;
 
         dialogueText.text = "You pass the round.";
         yield return new WaitForSeconds(1f);
@@ -360,6 +368,7 @@ public class BattleSystem : MonoBehaviour
 
     IEnumerator PowerCharge()
     {
+        state = BattleState.SKILLUSE;
         playerUnit.ManaUse(35);
         playerHUD.SetMP(playerUnit.currentMP);
         playerUnit.damage = playerUnit.damage + 50;
@@ -374,6 +383,7 @@ public class BattleSystem : MonoBehaviour
 
     IEnumerator PerfectBlock()
     {
+        state = BattleState.SKILLUSE;
         playerUnit.ManaUse(10);
         playerHUD.SetMP(playerUnit.currentMP);
         yield return new WaitForSeconds(2f);
@@ -404,6 +414,7 @@ public class BattleSystem : MonoBehaviour
     {
         // Generate a random number between 0 and 12
         int chance = Random.Range(0, 13);
+        state = BattleState.PLAYERACTION;
 
         yield return new WaitForSeconds(1f);
 

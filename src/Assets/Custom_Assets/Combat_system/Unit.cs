@@ -58,6 +58,11 @@ public class Unit : MonoBehaviour
 
     public void AddItem(GameObject item)
     {
+        if (item.CompareTag("Torch"))
+        {
+            torchController.AddTorches(1);
+        }
+
         // Check if the item already exists in the inventory
         foreach (InventoryItem inventoryItem in inventory)
         {
@@ -71,11 +76,6 @@ public class Unit : MonoBehaviour
 
         // If the item doesn't exist, add it to the inventory with quantity 1
         inventory.Add(new InventoryItem(item, 1));
-
-        if (item.CompareTag("Torch"))
-        {
-            torchController.AddTorches(1);
-        }
     }
 
     public void AddItem(string itemName)
