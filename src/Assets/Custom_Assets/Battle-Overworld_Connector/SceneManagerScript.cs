@@ -8,14 +8,14 @@ public class SceneManagerScript : MonoBehaviour
     public GameObject monster;
     private BattleSystem battleSystem;
 
-    private bool sceneLoading = false;
+    private bool sceneUnloading = false;
 
     public void UnloadSceneAndSetPlayerActive()
     {
-        if (sceneLoading)
+        if (sceneUnloading)
             return;
 
-        sceneLoading = true;
+        sceneUnloading = true;
 
         SceneManager.UnloadSceneAsync(sceneToLoad);
         player.SetActive(true);
@@ -36,11 +36,11 @@ public class SceneManagerScript : MonoBehaviour
     {
         if (!SceneIsLoaded(sceneToLoad))
         {
-            sceneLoading = false;
+            sceneUnloading = false;
             player.SetActive(true);
             return;
         } 
-        else if (!sceneLoading)
+        else if (!sceneUnloading)
         {
             player.SetActive(false);
             monster.SetActive(true);
