@@ -41,8 +41,6 @@ public class TeleportScript : MonoBehaviour
         float elapsedTime = 0f;
         Vector3 startPosition = player.position;
         Vector3 endPosition = destination.position;
-        float startFogDensity = RenderSettings.fogDensity;
-        Color startFogColor = RenderSettings.fogColor;
 
         // Play teleport sound
         if (teleportSound != null)
