@@ -90,17 +90,17 @@ public class BattleSystem : MonoBehaviour
 
         yield return new WaitForSeconds(0f);
 
-        bool hasDarama = playerUnit.HasItem("SCROLL OF HEALING");
+        bool hasDiarama = playerUnit.HasItem("SCROLL OF HEALING");
         bool hasMorningStar = playerUnit.HasItem("BOOK OF BLACK ARTS");
         bool hasPowerCharge = playerUnit.HasItem("SCROLL OF WILDMAN");
         bool hasPerfectGuard = playerUnit.HasItem("SCROLL OF GENERAL");
 
-        diaramaButton.interactable = hasDarama;
+        diaramaButton.interactable = hasDiarama;
         morningStarButton.interactable = hasMorningStar;
         powerChargeButton.interactable = hasPowerCharge;
         perfectGuardButton.interactable = hasPerfectGuard;
 
-        if (!hasDarama)
+        if (!hasDiarama)
         {
             diaramaButton.gameObject.SetActive(false);
         }
@@ -159,7 +159,7 @@ public class BattleSystem : MonoBehaviour
                 EndBattle();
                 yield break;
             }
-            dialogueText.text = "Player received " + 0 + " damage!";
+            dialogueText.text = "Player received 0 damage!";
         }
         else if (guardActive == false)
         {
@@ -241,7 +241,7 @@ public class BattleSystem : MonoBehaviour
                 EndBattle();
                 yield break;
             }
-            dialogueText.text = "Player received " + 0 + " damage!";
+            dialogueText.text = "Player received 0 damage!";
         }
         else if (guardActive == false)
         {
@@ -422,7 +422,7 @@ public class BattleSystem : MonoBehaviour
         {
             state = BattleState.PLAYERATTACK;
             bool isDead = enemyUnit.TakeDamage(playerUnit.damage);
-            damageText.text = (playerUnit.damage).ToString();
+            damageText.text = playerUnit.damage.ToString();
             dialogueText.text = "Player's attack is successful!";
             yield return new WaitForSeconds(1f);
             if (isDead == true)
@@ -450,7 +450,7 @@ public class BattleSystem : MonoBehaviour
         {
             state = BattleState.PLAYERATTACKCRIT;
             bool isDead = enemyUnit.TakeDamage(playerUnit.critdamage);
-            damageText.text = (playerUnit.critdamage).ToString();
+            damageText.text = playerUnit.critdamage.ToString();
             dialogueText.text = "Player's critical attack!";
             yield return new WaitForSeconds(1f);
             if (isDead == true)
